@@ -42,7 +42,8 @@ namespace ZenriLio
                 }
                 else
                 {
-                    mailer.UseDefaultCredentials = true;
+                    // Same as UseDefaultCredentials = true, whose setter Mono doesn't implement.
+                    mailer.Credentials = CredentialCache.DefaultNetworkCredentials;
                 }
                 message.From = new MailAddress( info.FromAddress );
                 message.To.Add( new MailAddress( info.ToAddress ) );
