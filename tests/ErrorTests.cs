@@ -13,7 +13,7 @@ namespace Security.Tests
         {
             foreach (ErrorCode code in Enum.GetValues(typeof(ErrorCode)))
                 Assert.Equal(code, ErrorCodeParser.FromString(code.ToErrorString()));
-            Assert.Equal("ERROR:" + (int)ErrorCode.InvalidSerial + "<EOF>", new ErrorCodeException(ErrorCode.InvalidSerial, "d").Message);
+            Assert.Equal("ERROR:" + (int)ErrorCode.ConnectionError + "<EOF>", new ErrorCodeException(ErrorCode.ConnectionError, "d").Message);
         }
 
         [Fact]
