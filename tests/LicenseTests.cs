@@ -178,6 +178,11 @@ namespace Security.Tests
         public void DontCallLicenseEmptiesTheCheckList()
         {
             LicenseFileSet set = new LicenseFileSet();
+            LicFile featureless = new LicFile();
+            featureless.LoadLicFile(TestFiles.License("", serial: "TEST-0000-0000-0002"), LicFile.LOADTYPE.CONTENT);
+            featureless.ExtractInfo();
+            set.AddLicense("TEST-0000-0000-0002", featureless);
+            Assert.Equal(new[] { "TEST-0000-0000-0002" }, set.LicensesToCheck());
             LicFile lic = new LicFile();
             lic.LoadLicFile(TestFiles.License("<Feature Name=\"DontCall\" />"), LicFile.LOADTYPE.CONTENT);
             lic.ExtractInfo();

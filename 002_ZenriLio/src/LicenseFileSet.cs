@@ -189,7 +189,7 @@ namespace ZenriLio
 
         public List<string> LicensesToCheck()
         {
-            List<string> serialsToCheck = Licenses.Keys.Where(x => !Licenses[x].m_product.m_features.Contains("DontCall")).ToList();
+            List<string> serialsToCheck = Licenses.Keys.Where(x => Licenses[x].m_product.m_features == null || !Licenses[x].m_product.m_features.Contains("DontCall")).ToList();
 
             if (serialsToCheck.Count == Licenses.Count)
                 return serialsToCheck;
