@@ -40,6 +40,14 @@ namespace Security.Tests
             Assert.Equal(new[] { TestFiles.Serial }, description.SerialNumbers);
             Assert.Equal(42, description.Licenses[0].UsedPages);
             Assert.Equal("|hwfp1|hwfp2", description.Licenses[0].HWFPListToString());
+
+            // Usage information is binary: bytes that are no UTF-8 come back as they went out.
+            PackageContents binary = Package();
+            byte[] usage = Encoding.GetEncoding("iso-8859-1").GetBytes("ZenriLio Service UI v20.0 \u00ff\u0080");
+            binary.UsageInformation[TestFiles.Serial] = usage;
+            imported = Imported(binary, out result);
+            Assert.Equal(usage, imported.UsageInformation[TestFiles.Serial]);
+            Assert.True(imported.ValidSignature());
         }
 
         [Fact]

@@ -19,38 +19,40 @@ namespace ZenriLio
 
             try
             {
-                SmtpClient mailer = new SmtpClient();
-
-                mailer.Host = info.SMTPServer;
-                mailer.Port = info.SMTPPort;
-                mailer.DeliveryMethod = SmtpDeliveryMethod.Network;
-
-                mailer.EnableSsl = info.UseSSL;
-
-                if( info.UseSMTPAuthentication )
+                using( SmtpClient mailer = new SmtpClient() )
                 {
-                    if( !string.IsNullOrWhiteSpace( info.Domain ))
+
+                    mailer.Host = info.SMTPServer;
+                    mailer.Port = info.SMTPPort;
+                    mailer.DeliveryMethod = SmtpDeliveryMethod.Network;
+
+                    mailer.EnableSsl = info.UseSSL;
+
+                    if( info.UseSMTPAuthentication )
                     {
-                        mailer.UseDefaultCredentials = false;
-                        mailer.Credentials = new NetworkCredential(info.UserName , info.Password , info.Domain );
+                        if( !string.IsNullOrWhiteSpace( info.Domain ))
+                        {
+                            mailer.UseDefaultCredentials = false;
+                            mailer.Credentials = new NetworkCredential(info.UserName , info.Password , info.Domain );
+                        }
+                        else
+                        {
+                            mailer.UseDefaultCredentials = false;
+                            mailer.Credentials = new NetworkCredential( info.UserName , info.Password );
+                        }
                     }
                     else
                     {
-                        mailer.UseDefaultCredentials = false;
-                        mailer.Credentials = new NetworkCredential( info.UserName , info.Password );
+                        // Same as UseDefaultCredentials = true, whose setter Mono doesn't implement.
+                        mailer.Credentials = CredentialCache.DefaultNetworkCredentials;
                     }
-                }
-                else
-                {
-                    // Same as UseDefaultCredentials = true, whose setter Mono doesn't implement.
-                    mailer.Credentials = CredentialCache.DefaultNetworkCredentials;
-                }
-                message.From = new MailAddress( info.FromAddress );
-                message.To.Add( new MailAddress( info.ToAddress ) );
+                    message.From = new MailAddress( info.FromAddress );
+                    message.To.Add( new MailAddress( info.ToAddress ) );
 
-                mailer.Send( message );
-                InternalLog.Log( TraceEventType.Information , string.Format( "TestNotification: {0}" , "Notification e-mail was sent." ) );
-                isOk = true;
+                    mailer.Send( message );
+                    InternalLog.Log( TraceEventType.Information , string.Format( "TestNotification: {0}" , "Notification e-mail was sent." ) );
+                    isOk = true;
+                }
             }
             catch( Exception exception )
             {
@@ -71,11 +73,13 @@ namespace ZenriLio
         {
             InternalLog.Log( TraceEventType.Information , string.Format( "TestNotification: {0}" , "Sending notification e-mail." ) );
 
-            MailMessage message = new MailMessage();
-            message.Subject = "Contoso Central Licensing Manager - Test notification";
-            message.Body = "This is a test e-mail for notification purposes";
+            using( MailMessage message = new MailMessage() )
+            {
+                message.Subject = "Contoso Central Licensing Manager - Test notification";
+                message.Body = "This is a test e-mail for notification purposes";
 
-            return Send( message );
+                return Send( message );
+            }
         }
     }
 }

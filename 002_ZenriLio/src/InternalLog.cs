@@ -47,7 +47,7 @@ namespace ZenriLio
                     var encodedKeyForTheRun = Convert.ToBase64String( key );
                     var encodedPublicKeyFingerPrint = Convert.ToBase64String( publicKeyFingerPrint );
 
-                    var message = string.Format( "{0}\r\n    ProcessId={1}\r\n    ThreadId={2}\r\n    DateTime={3}\r\n" , Encode( OutputSystemInformationToLog() ) , pid , System.Threading.Thread.CurrentThread.ManagedThreadId , DateTime.Now.ToString( "yyyy-MM-ddTHH:mm:ss.fffZ" ) );
+                    var message = string.Format( "{0}\r\n    ProcessId={1}\r\n    ThreadId={2}\r\n    DateTime={3}\r\n" , Encode( OutputSystemInformationToLog() ) , pid , System.Threading.Thread.CurrentThread.ManagedThreadId , DateTime.UtcNow.ToString( "yyyy-MM-ddTHH:mm:ss.fffZ" ) );
                     LogHeader = "Fingerprint: " + encodedPublicKeyFingerPrint + " Key: " + encodedKeyForTheRun + " Message: " + message;
                 }
             }

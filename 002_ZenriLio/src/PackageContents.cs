@@ -161,10 +161,10 @@ namespace ZenriLio
                     {
                         string filenameUI = System.IO.Path.ChangeExtension(filename, "ui");
                         Uri partUriUI = PackUriHelper.CreatePartUri(new Uri(filenameUI, UriKind.Relative));
-                        using (StreamWriter partWriter = new StreamWriter(package.CreatePart(partUriUI, "application/octet-stream", System.IO.Packaging.CompressionOption.NotCompressed).GetStream()))
+                        using (Stream partStream = package.CreatePart(partUriUI, "application/octet-stream", System.IO.Packaging.CompressionOption.NotCompressed).GetStream())
                         {
-                            string content = Encoding.UTF8.GetString(UsageInformation[serial.serial]);
-                            partWriter.Write(content);
+                            byte[] content = UsageInformation[serial.serial];
+                            partStream.Write(content, 0, content.Length);
                         }
                     }
 
