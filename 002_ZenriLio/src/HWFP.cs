@@ -24,11 +24,11 @@ namespace ZenriLio
         public static string GetHWFP()
         {
             // Get HWFP
-            string mac = LicenseHelper.GetCPUID();
+            string sCPUID = LicenseHelper.GetCPUID();
             string sMACAddress = LicenseHelper.GetMAC();
             string sVolumeSerialNumber = LicenseHelper.GetVolume();
 
-            string hwfp = LicenseHelper.MixCharOrder(LicenseHelper.GenerateMD5(mac).Substring(0, 4) +
+            string hwfp = LicenseHelper.MixCharOrder(LicenseHelper.GenerateMD5(sCPUID).Substring(0, 4) +
                                         LicenseHelper.GenerateMD5(sMACAddress).Substring(0, 4) +
                                         LicenseHelper.GenerateMD5(sVolumeSerialNumber).Substring(0, 4));
             return hwfp;
@@ -84,7 +84,7 @@ namespace ZenriLio
         // Functions for user friendliness
         public static string Convert2UserFriendlyHWFP(string hwfp)
         {
-            if (hwfp.Length == 9) // 12 ->9 chars
+            if (hwfp.Length == 9) // 9 -> 12 chars
                 return LicenseHelper.Radix59_FP.ConvertToUserFriendly(hwfp);
             return hwfp;
         }

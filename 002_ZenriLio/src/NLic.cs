@@ -74,15 +74,15 @@ namespace ZenriLio
                     return null;
                 try
                 {
-                    string Seconds = key.GetValue("LastCheck") as string;
-                    InternalLog.Log(TraceEventType.Verbose, "(NLic.Load) LastCheck value: {0} ", Seconds);
-                    if (Seconds == null)
+                    string lastCheckText = key.GetValue("LastCheck") as string;
+                    InternalLog.Log(TraceEventType.Verbose, "(NLic.Load) LastCheck value: {0} ", lastCheckText);
+                    if (lastCheckText == null)
                     {
-                        Seconds = DateTime.Now.ToString();
-                        key.SetValue("LastCheck", Seconds);
-                        InternalLog.Log(TraceEventType.Verbose, "(NLic.Load) LastCheck new value: {0} ", Seconds);
+                        lastCheckText = DateTime.Now.ToString();
+                        key.SetValue("LastCheck", lastCheckText);
+                        InternalLog.Log(TraceEventType.Verbose, "(NLic.Load) LastCheck new value: {0} ", lastCheckText);
                     }
-                    DateTime lastCheck = DateTime.Parse(Seconds);
+                    DateTime lastCheck = DateTime.Parse(lastCheckText);
                     return new NLic {BLLastCheckDate = lastCheck};
                 }
 				finally
