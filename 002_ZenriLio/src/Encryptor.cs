@@ -53,7 +53,7 @@ namespace ZenriLio
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             	return false;
             }
@@ -77,7 +77,7 @@ namespace ZenriLio
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return false;
             }
@@ -101,7 +101,7 @@ namespace ZenriLio
                     return memStream.ToArray();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             	return null; // error return
             }
@@ -122,7 +122,7 @@ namespace ZenriLio
                     return Encoding.UTF8.GetString(memStream.ToArray());
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             	return null;
             }
