@@ -161,12 +161,12 @@ namespace ZenriLio
                 {
                     try
                     {
-                        Version version = Assembly.LoadFrom( Path.Combine( serviceFolder , fileName ).ToString() ).GetName().Version;
-                        log.Append( string.Format( "  {0} - {1}\r\n" , Path.Combine( serviceFolder , fileName ).ToString() , version ) );
+                        Version version = Assembly.LoadFrom( Path.Combine( serviceFolder , fileName ) ).GetName().Version;
+                        log.Append( string.Format( "  {0} - {1}\r\n" , Path.Combine( serviceFolder , fileName ) , version ) );
                     }
                     catch( Exception e )
                     {
-                        Log( TraceEventType.Information , "  Unable to get version information of {0}" , Path.Combine( serviceFolder , fileName ).ToString() );
+                        Log( TraceEventType.Information , "  Unable to get version information of {0}" , Path.Combine( serviceFolder , fileName ) );
                         if( e.InnerException == null )
                         {
                             Log( TraceEventType.Error , "(OutputSystemInformationToLog) Exception occurred: {0} " , e.Message );

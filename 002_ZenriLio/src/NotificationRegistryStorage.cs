@@ -41,7 +41,7 @@ namespace ZenriLio
                     result.ToAddress = key.GetValue(ToAddressValueName) as string;
                     result.SMTPServer = key.GetValue(SMTPServerValueName) as string;
                     result.SMTPPort = ((int)key.GetValue(SMTPPortValueName, 0));
-                    if (result.SMTPPort > 65535)
+                    if (result.SMTPPort > ushort.MaxValue)
                     {
                         throw new ErrorCodeException(ErrorCode.CouldntReadNotificationSettings, ReadErrorMessage);
                     }
@@ -68,7 +68,7 @@ namespace ZenriLio
                     throw new ErrorCodeException(ErrorCode.CouldntSaveNotificationSettings, SaveErrorMessage);
                 try
                 {
-                    if (value.SMTPPort > 65535)
+                    if (value.SMTPPort > ushort.MaxValue)
                     {
                         throw new ErrorCodeException(ErrorCode.CouldntSaveNotificationSettings, SaveErrorMessage);
                     }
@@ -102,8 +102,7 @@ namespace ZenriLio
             try
             {
                 AESEncoding aes = new AESEncoding(Phrase);
-                string result = Encoding.Unicode.GetString(aes.Decrypt(Convert.FromBase64String(encodedText)));
-                return result;
+                return Encoding.Unicode.GetString(aes.Decrypt(Convert.FromBase64String(encodedText)));
             }
             catch
             {
@@ -117,8 +116,7 @@ namespace ZenriLio
             try
             {
                 AESEncoding aes = new AESEncoding(Phrase);
-                string result = Convert.ToBase64String(aes.Encrypt(Encoding.Unicode.GetBytes(text)));
-                return result;
+                return Convert.ToBase64String(aes.Encrypt(Encoding.Unicode.GetBytes(text)));
             }
             catch
             {

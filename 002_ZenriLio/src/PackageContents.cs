@@ -154,8 +154,7 @@ namespace ZenriLio
                     Uri partUriXml = PackUriHelper.CreatePartUri(new Uri(filename, UriKind.Relative));
                     using (StreamWriter partWriter = new StreamWriter(package.CreatePart(partUriXml, "text/xml", System.IO.Packaging.CompressionOption.NotCompressed).GetStream()))
                     {
-                        string content = Licenses[serial.serial];
-                        partWriter.Write(content);
+                        partWriter.Write(Licenses[serial.serial]);
                     }
                     if (UsageInformation.ContainsKey(serial.serial))
                     {
@@ -173,8 +172,7 @@ namespace ZenriLio
                 Uri partUriDescription = PackUriHelper.CreatePartUri(new Uri(@"Description.txt", UriKind.Relative));
                 using (StreamWriter partWriter = new StreamWriter(package.CreatePart(partUriDescription, "text/plain", System.IO.Packaging.CompressionOption.NotCompressed).GetStream()))
                 {
-                    string content = pd.ToString();
-                    partWriter.Write(content);
+                    partWriter.Write(pd.ToString());
                 }
                 //write Signature
                 Uri partUriSignature = PackUriHelper.CreatePartUri(new Uri(@"Signature.txt", UriKind.Relative));
